@@ -211,6 +211,11 @@ namespace TRIAL.WELLATRA.OrderPurchase
 			catch (SqlException sqlEx)
 			{
 				WriteLog(true, sqlEx.Message, "");
+				// The screen stays open here, so the connection is closed now.
+				if (oraDB != null && oraDB.IsOpened)
+				{
+					oraDB.Close();
+				}
 				// Exception display is turned off for this one message and turned back on so later
 				// messages keep the default.
 				message.IsShowException = false;
