@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using TRIAL.WELLATRA.ClassLibrary;
+using WELLATRA.Shared.MessageManager;
 
 namespace TRIAL.WELLATRA.OrderPurchase
 {
@@ -12,8 +13,8 @@ namespace TRIAL.WELLATRA.OrderPurchase
 	/// </summary>
 	public class AutoOrderRefreshfrm : System.Windows.Forms.Form
 	{
-		private global::WELLATRA.Shared.MessageManager.MessageManager logMsg = new global::WELLATRA.Shared.MessageManager.MessageManager();
-		private global::WELLATRA.Shared.MessageManager.MessageManager message = new global::WELLATRA.Shared.MessageManager.MessageManager();
+		private MessageManager logMsg = new MessageManager();
+		private MessageManager message = new MessageManager();
 
 		/// <summary>
 		/// 送信先データベースデータ（処理区分コード@種別@ユーザーID）

@@ -19,12 +19,12 @@ namespace TRIAL.WELLATRA.OrderPurchase
 		/// メッセージ出力クラス
 		/// </summary>
 		/// <remarks>メッセージ管理機能を使え、メッセージを出力するため</remarks>
-		private global::WELLATRA.Shared.MessageManager.MessageManager logMsg = new global::WELLATRA.Shared.MessageManager.MessageManager();
+		private MessageManager logMsg = new MessageManager();
 		/// <summary>
 		/// Separate instance from logMsg: this one reads the screen message file, logMsg reads
 		/// LogMessage.xml for log text.
 		/// </summary>
-		private global::WELLATRA.Shared.MessageManager.MessageManager message = new global::WELLATRA.Shared.MessageManager.MessageManager();
+		private MessageManager message = new MessageManager();
 
 		/// <summary>
 		/// Holds one "code@name@third column" string per row in combobox order, built by
