@@ -387,9 +387,9 @@ namespace TRIAL.WELLATRA.OrderPurchase
 			for (int i = 0; i < arrLt.Count; i++)
 			{
 				string[] str = arrLt[i].ToString().Split('@');
-				if (SetUpDivsionName == str[1].ToString())
+				if (SetUpDivsionName == str[1])
 				{
-					reStrng = str[0].ToString();
+					reStrng = str[0];
 					break;
 				}
 			}
@@ -441,8 +441,8 @@ namespace TRIAL.WELLATRA.OrderPurchase
 					UpDivision = GetUpDivision(ddlExecStatus.SelectedItem.ToString());
 
 					// 送信先データベースデータ
-					UpDivision = UpDivision + "@1@" + PubSection.Instance.UserID.ToString();
-					AutoOrderRefreshfrm frmOrderRefreshfrm = new AutoOrderRefreshfrm(UpDivision.ToString().Trim());
+					UpDivision = UpDivision + "@1@" + PubSection.Instance.UserID;
+					AutoOrderRefreshfrm frmOrderRefreshfrm = new AutoOrderRefreshfrm(UpDivision.Trim());
 					// Modal, so this screen waits until the update screen closes.
 					frmOrderRefreshfrm.ShowDialog(this);
 				}
