@@ -155,7 +155,7 @@ namespace TRIAL.WELLATRA.OrderPurchase
 
 			string strvalue = "";
 			string iniPath = "";
-			string strIniPath = "";
+			string strSqlPath = "";
 			string strTMSql = "";
 			string iniFileName = "";
 			DataTable dtpMasterData = new DataTable();
@@ -168,11 +168,11 @@ namespace TRIAL.WELLATRA.OrderPurchase
 				iniPath = System.IO.Directory.GetCurrentDirectory();
 
 				//SQLパスを設定
-				strIniPath = Directory.GetParent(iniPath).FullName + @"\Script\AutoGetExecStatusList.sql";
+				strSqlPath = Directory.GetParent(iniPath).FullName + @"\Script\AutoGetExecStatusList.sql";
 				iniFileName = iniPath + @"\Setting.ini";
 
 				//SQLファイルの内容を取得
-				strTMSql = DBAccess.GetSQLString(strIniPath);
+				strTMSql = DBAccess.GetSQLString(strSqlPath);
 
 
 				INIFile iniFile = new INIFile(iniFileName);
